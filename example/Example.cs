@@ -95,35 +95,17 @@ public static class Example
     static void Menu()
     {
         var menu = Add<inappurchase>("Menu");
-        menu._Player = new[] { Weapon("Rifle", 0, 30, 0.5f), Weapon("Sniper", 800, 5, 0.9f), Weapon("Magnum", 1500, 8, 0.3f) };
-        menu.weaponLerpPos = Blank("WeaponSpot").transform;
+        // Each object, text, image, slider, audio source and button that a field of the menu names.
+        foreach (var field in typeof(inappurchase).GetFields().Where(f => f.DeclaringType == typeof(inappurchase)))
+            if (field.FieldType == typeof(GameObject)) field.SetValue(menu, Blank(field.Name));
+            else if (field.FieldType == typeof(Transform)) field.SetValue(menu, Blank(field.Name).transform);
+            else if (field.FieldType.IsSubclassOf(typeof(Component))) field.SetValue(menu, Blank(field.Name).AddComponent(field.FieldType));
         menu.weaponLerpPos.position = new Vector3(0, 1, 2);
-        menu.buy_btn = Blank("Buy");
-        menu.xray_icon = Blank("XRayIcon");
-        menu.watchVideo_pnl = Blank("WatchVideoPanel");
-        menu.purchase_pnl = Blank("PurchasePanel");
-        menu.setting_pnl = Blank("SettingPanel");
-        menu.play = Blank("Play");
-        menu.score_txt = Add<Text>("Score");
-        menu.price = Add<Text>("Price");
-        menu.name_txt = Add<Text>("Name");
-        menu.NoOfBultMagzine_txt = Add<Text>("Bullets");
-        menu.Accuracy_img = Add<Image>("Accuracy");
-        menu.Range_img = Add<Image>("Range");
-        menu.ReloadTime_img = Add<Image>("ReloadTime");
-        menu.FireRate_img = Add<Image>("FireRate");
-        menu.music_sldr = Add<Slider>("MusicSlider");
-        menu.soundClick_sldr = Add<Slider>("SoundSlider");
         menu.music_sldr.value = menu.soundClick_sldr.value = 1;
-        menu.musicManager = Add<AudioSource>("Music");
-        menu.soundClick = Add<AudioSource>("Click");
-        menu.volumeBtn = Add<Button>("VolumeButton");
+        menu._Player = new[] { Weapon("Rifle", 0, 30, 0.5f), Weapon("Sniper", 800, 5, 0.9f), Weapon("Magnum", 1500, 8, 0.3f) };
         menu.volumeSprite = new[] { new Sprite { name = "muted" }, new Sprite { name = "sound on" } };
         menu.watchVideoReward = 500;
         (menu.removeAdsPrice, menu.UnlockGunsPrice, menu.UnlockLevelPrice) = (150, 250, 200);
-        menu.removeAdsPrice_txt = Add<Text>("RemoveAdsPrice");
-        menu.UnlockAllGunsPrice_txt = Add<Text>("UnlockAllGunsPrice");
-        menu.UnlockAllLevelsPrice_txt = Add<Text>("UnlockAllLevelsPrice");
         Add<AdsSequence>("Ads");
     }
 

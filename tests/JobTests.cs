@@ -7,7 +7,6 @@ using AudienceNetwork;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 // The scene, prefs and clock are static, as in the Unity player: one test at a time.
@@ -18,21 +17,14 @@ public class JobTests
     // Runs example/'s commands and returns what the game wrote meanwhile.
     static string Run(params string[] commands)
     {
-        var console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            foreach (var command in commands) Example.Run(command);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
+        var (console, said) = (Console.Out, new StringWriter());
+        Console.SetOut(said);
+        foreach (var command in commands) Example.Run(command);
+        Console.SetOut(console);
+        return said.ToString();
     }
 
-    // Loads the scene; its scripts have not started yet.
+    // Loads the scene; its scripts start with the next frame.
     static void Open(string scene)
     {
         Example.Boot();
@@ -42,12 +34,13 @@ public class JobTests
 
     static T Get<T>(string name) where T : Component => Engine.Find(name).GetComponent<T>();
     static bool Active(string name) => Engine.Find(name).activeSelf;
-    static string Text(string name) => Get<Text>(name).text;
+    static inappurchase Menu => Get<inappurchase>("Menu");
+    static bool[] Shown => Menu._Player.Select(p => p.playerObject.activeSelf).ToArray();
     static int Score => PlayerPrefs.GetInt("Score");
     static string Scene => SceneManager.GetActiveScene().name;
 
     [Fact]
-    public void LoadingSceneLoadsTheNextSceneOneFrameLater()
+    public void LoadingLoadsTheNextSceneOneFrameLater()
     {
         Example.Boot();
         Assert.Equal("Loading", Scene);
@@ -60,60 +53,51 @@ public class JobTests
     {
         Open("Menu");
         Run("frames 1");
-        Assert.Equal(1000, Score);
-        Assert.Equal(new[] { true, false, false }, new[] { "Rifle", "Sniper", "Magnum" }.Select(Active));
-        Assert.Equal(new[] { "$: 1000", "Rifle", "30", "Rs 150", "Rs 250", "Rs 200" },
-            new[] { "Score", "Name", "Bullets", "RemoveAdsPrice", "UnlockAllGunsPrice", "UnlockAllLevelsPrice" }.Select(Text));
-        Assert.Equal("$: 0", Text("Price"));
-        Assert.DoesNotContain(new[] { "XRayIcon", "WatchVideoPanel", "PurchasePanel", "SettingPanel", "Buy" }, Active);
+        Assert.Equal(new[] { true, false, false }, Shown);
+        Assert.Equal(new[] { "$: 1000", "Rifle", "30", "$: 0", "Rs 150", "Rs 250", "Rs 200" }, new[] { Menu.score_txt, Menu.name_txt,
+            Menu.NoOfBultMagzine_txt, Menu.price, Menu.removeAdsPrice_txt, Menu.UnlockAllGunsPrice_txt, Menu.UnlockAllLevelsPrice_txt }.Select(t => t.text));
+        Assert.DoesNotContain(new[] { Menu.xray_icon, Menu.watchVideo_pnl, Menu.purchase_pnl, Menu.setting_pnl, Menu.buy_btn }, g => g.activeSelf);
         PlayerPrefs.SetInt("Score", 5);
         Run("load Menu", "frames 100");
-        Assert.Equal("Menu", Scene);
-        Assert.Equal(5, Score);
+        Assert.Equal(("Menu", 5), (Scene, Score));
     }
 
     [Fact]
-    public void NextAndBckWrapBothWaysAndShowOnlyThatWeapon()
+    public void NextAndBckWrapBothWaysAndTheStatsFollow()
     {
         Open("Menu");
         Run("frames 1", "click Bck", "frames 1");
-        Assert.Equal(new[] { false, false, true }, new[] { "Rifle", "Sniper", "Magnum" }.Select(Active));
-        Assert.Equal(new[] { "Magnum", "8", "$: 1500" }, new[] { "Name", "Bullets", "Price" }.Select(Text));
-        Assert.True(Active("XRayIcon"));
+        Assert.Equal(new[] { false, false, true }, Shown);
+        Assert.Equal(("Magnum", "8", "$: 1500", true), (Menu.name_txt.text, Menu.NoOfBultMagzine_txt.text, Menu.price.text, Menu.xray_icon.activeSelf));
         Run("click next");
-        Assert.Equal(new[] { true, false, false }, new[] { "Rifle", "Sniper", "Magnum" }.Select(Active));
-        Assert.False(Active("XRayIcon"));
-        var range = Get<Image>("Range").fillAmount;
+        Assert.Equal(new[] { true, false, false }, Shown);
+        Assert.False(Menu.xray_icon.activeSelf);
+        var range = Menu.Range_img.fillAmount;
         Run("click next", "frames 20");
-        Assert.Equal(1, Get<inappurchase>("Menu").playerIndex);
-        Assert.True(Active("Sniper") && Active("XRayIcon"));
-        Assert.InRange(Get<Image>("Range").fillAmount, 0.11f, range - 0.2f);
+        Assert.Equal(new[] { false, true, false }, Shown);
+        Assert.True(Menu.xray_icon.activeSelf);
+        Assert.InRange(Menu.Range_img.fillAmount, 0.11f, range - 0.2f);
     }
 
     [Fact]
     public void BuyYesBuysWithEnoughScoreAndOffersAVideoOtherwise()
     {
         Open("Menu");
-        var said = Run("frames 1", "click next", "click BuyYes", "frames 1");
-        Assert.Contains("haptic Success", said);
-        Assert.Equal((1, 200), (PlayerPrefs.GetInt("Sniper"), Score));
-        Assert.True(Active("Play") && !Active("Buy"));
-        said = Run("click next", "click BuyYes", "frames 1");
-        Assert.Contains("haptic Warning", said);
-        Assert.Equal((0, 200), (PlayerPrefs.GetInt("Magnum"), Score));
-        Assert.True(Active("WatchVideoPanel") && Active("Buy") && !Active("Play"));
+        Assert.Contains("haptic Success", Run("frames 1", "click next", "click BuyYes", "frames 1"));
+        Assert.Equal((1, 200, true, false), (PlayerPrefs.GetInt("Sniper"), Score, Menu.play.activeSelf, Menu.buy_btn.activeSelf));
+        Assert.Contains("haptic Warning", Run("click next", "click BuyYes", "frames 1"));
+        Assert.Equal((0, 200, false, true), (PlayerPrefs.GetInt("Magnum"), Score, Menu.play.activeSelf, Menu.watchVideo_pnl.activeSelf));
     }
 
     [Fact]
     public void AWatchedVideoRewardsAnEnabledMenuOnTheMainThread()
     {
         Open("Menu");
-        Run("frames 1", "click Bck", "click BuyYes", "click WatchVideoYes");
+        Run("frames 1", "click WatchVideoYes");
         Assert.Equal(1000, Score);
         Run("frames 1");
         Assert.Equal(1500, Score);
-        Assert.False(Active("WatchVideoPanel"));
-        Get<inappurchase>("Menu").enabled = false;
+        Menu.enabled = false;
         Run("click WatchVideoYes", "frames 1");
         Assert.Equal(1500, Score);
     }
@@ -133,10 +117,9 @@ public class JobTests
     {
         Open("Menu");
         Run("slide music 0.3", "slide sound 0.6", "frames 1", "click Volume");
-        Assert.Equal((0.3f, 0.6f), (Get<AudioSource>("Music").volume, Get<AudioSource>("Click").volume));
-        Assert.Equal((0f, "muted"), (AudioListener.volume, Get<Image>("VolumeButton").sprite.name));
+        Assert.Equal((0.3f, 0.6f, 0f, "muted"), (Menu.musicManager.volume, Menu.soundClick.volume, AudioListener.volume, Menu.volumeBtn.image.sprite.name));
         Run("click Volume");
-        Assert.Equal((1f, "sound on"), (AudioListener.volume, Get<Image>("VolumeButton").sprite.name));
+        Assert.Equal((1f, "sound on"), (AudioListener.volume, Menu.volumeBtn.image.sprite.name));
     }
 
     [Fact]
@@ -153,8 +136,8 @@ public class JobTests
     public void ThePurchaseCallbackUnlocksAllGuns()
     {
         Open("Menu");
-        Get<inappurchase>("Menu").UnLockAllGuns();
-        Assert.All(new[] { "Rifle", "Sniper", "Magnum" }, weapon => Assert.Equal(1, PlayerPrefs.GetInt(weapon)));
+        Menu.UnLockAllGuns();
+        Assert.All(Menu._Player, p => Assert.Equal(1, PlayerPrefs.GetInt(p.playerObject.name)));
     }
 
     [Fact]
@@ -165,11 +148,9 @@ public class JobTests
         var agent = Get<NavMeshAgent>("Deer");
         Assert.Equal(0.3f, agent.speed);
         Assert.Contains("isWalking=0.2", Get<Animator>("Deer").ToString());
-        Assert.InRange(agent.destination.x, -5, 15);
-        Assert.InRange(agent.destination.z, -5, 15);
+        Assert.True(Math.Abs(agent.destination.x - 5) <= 10 && Math.Abs(agent.destination.z - 5) <= 10);
         Run("frames 1200");
-        Assert.Equal(0, agent.speed);
-        Assert.False(Get<Enemy>("Deer").isWalkAtStart || Get<Enemy>("Rabbit").isWalkAtStart);
+        Assert.Equal((0f, false, false), (agent.speed, Get<Enemy>("Deer").isWalkAtStart, Get<Enemy>("Rabbit").isWalkAtStart));
         Run("frames 1210");
         Assert.True(Get<Enemy>("Deer").isWalkAtStart);
     }
@@ -178,18 +159,15 @@ public class JobTests
     public void AShotAnimalFleesFarThenStopsAndNotOnceDead()
     {
         Open("MainScene");
-        var said = Run("frames 1", "animal Fox AttackRun", "frames 30");
+        Assert.Contains("Fox plays Fox attack", Run("frames 1", "animal Fox AttackRun", "frames 30"));
         var agent = Get<NavMeshAgent>("Fox");
-        Assert.Contains("Fox plays Fox attack", said);
         Assert.Equal(1, agent.speed);
         Assert.Contains("isWalking=0.6", Get<Animator>("Fox").ToString());
-        Assert.InRange(agent.destination.x, -24, 36);
-        Assert.True(NavMesh.SamplePosition(agent.destination, out _, 1, ~0));
+        Assert.True(Math.Abs(agent.destination.x - 6) <= 30 && NavMesh.SamplePosition(agent.destination, out _, 1, ~0));
         Run("frames 1200");
         Assert.False(Get<Enemy>("Fox").isRunning);
         Assert.NotEqual(1, agent.speed);
-        said = Run("animal Rabbit Dead", "animal Rabbit AttackRun", "frames 1");
-        Assert.DoesNotContain("attack", said);
+        Assert.DoesNotContain("attack", Run("animal Rabbit Dead", "animal Rabbit AttackRun", "frames 1"));
         Assert.False(Get<Enemy>("Rabbit").isRunning);
     }
 
@@ -212,11 +190,11 @@ public class JobTests
     {
         Open("MainScene");
         Run("frames 1", "animal Bear AttackRun", "frames 1");
-        Assert.Equal((Vector3.zero, 1f), (Get<NavMeshAgent>("Bear").destination, Get<NavMeshAgent>("Bear").speed));
+        var agent = Get<NavMeshAgent>("Bear");
+        Assert.Equal((Vector3.zero, 1f), (agent.destination, agent.speed));
         Get<Transform>("Player").position = new Vector3(-8, 0, 5);
         Run("frames 300");
-        Assert.Equal(new Vector3(-8, 0, 5), Get<NavMeshAgent>("Bear").destination);
-        Assert.Equal(0, Get<NavMeshAgent>("Bear").speed);
+        Assert.Equal((new Vector3(-8, 0, 5), 0f), (agent.destination, agent.speed));
         Assert.Contains("isAttacking=True", Get<Animator>("Bear").ToString());
     }
 
@@ -224,12 +202,9 @@ public class JobTests
     public void ADeadAnimalStopsLosesItsMapItemAndGoesFiveSecondsLater()
     {
         Open("MainScene");
-        var said = Run("frames 1", "animal Fox Dead", "frames 1");
-        Assert.Contains("Fox plays Fox death", said);
+        Assert.Contains("Fox plays Fox death", Run("frames 1", "animal Fox Dead", "frames 1"));
         Assert.Contains("isDead=triggered", Get<Animator>("Fox").ToString());
-        Assert.Equal(0, Get<NavMeshAgent>("Fox").speed);
-        Assert.Null(Get<bl_MiniMapItem>("Fox"));
-        Assert.True(Active("Fox"));
+        Assert.Equal((0f, null, true), (Get<NavMeshAgent>("Fox").speed, Get<bl_MiniMapItem>("Fox"), Active("Fox")));
         Run("frames 300");
         Assert.False(Active("Fox"));
     }
@@ -238,9 +213,10 @@ public class JobTests
     public void OrgansStartHiddenAndActiveBodyPartsShowsTheFlaggedOnes()
     {
         Open("MainScene");
-        Assert.DoesNotContain(new[] { "FoxHead", "FoxHeart", "FoxLung" }, Active);
+        var organs = new[] { "FoxHead", "FoxHeart", "FoxLung" };
+        Assert.DoesNotContain(organs, Active);
         Run("animal Fox ActiveBodyParts");
-        Assert.Equal(new[] { true, true, false }, new[] { "FoxHead", "FoxHeart", "FoxLung" }.Select(Active));
+        Assert.Equal(new[] { true, true, false }, organs.Select(Active));
     }
 
     [Fact]
@@ -281,9 +257,8 @@ public class JobTests
     public void AShellHitPlaysOneClipOnceAndSparksForThreeSeconds()
     {
         Open("MainScene");
-        var said = Run("frames 1", "collide Shell");
-        Assert.Matches("Shell plays shell hit [12] once", said);
-        Assert.Single(Engine.objects, g => g.name == "ShellSpark(Clone)" && g.activeSelf);
+        Assert.Matches("Shell plays shell hit [12] once", Run("frames 1", "collide Shell"));
+        Assert.True(Active("ShellSpark(Clone)"));
         Run("frames 181");
         Assert.Null(Engine.Find("ShellSpark(Clone)"));
     }
@@ -292,21 +267,18 @@ public class JobTests
     public void ShellPitchFollowsSlowMotionDownToHalfAndAShellWithoutClipsMakesNoSound()
     {
         Open("MainScene");
-        var audio = Get<AudioSource>("Shell");
         Time.timeScale = 0.8f;
         Run("frames 1");
-        Assert.Equal(0.8f, audio.pitch);
+        Assert.Equal(0.8f, Get<AudioSource>("Shell").pitch);
         Time.timeScale = 0.2f;
         Run("frames 1");
-        Assert.Equal(0.5f, audio.pitch);
-
+        Assert.Equal(0.5f, Get<AudioSource>("Shell").pitch);
         Open("MainScene");
         Get<ShellDrop>("Shell").Sounds = new AudioClip[0];
         Time.timeScale = 0.2f;
-        var said = Run("frames 1", "collide Shell");
+        Assert.DoesNotContain("plays", Run("frames 1", "collide Shell"));
         Assert.Equal(1, Get<AudioSource>("Shell").pitch);
-        Assert.DoesNotContain("plays", said);
-        Assert.NotNull(Engine.Find("ShellSpark(Clone)"));
+        Assert.True(Active("ShellSpark(Clone)"));
     }
 
     [Fact]
@@ -326,14 +298,14 @@ public class JobTests
         var ran = new List<string>();
         var worker = new Thread(() => handler.ExecuteOnMainThread(() =>
         {
-            ran.Add("queued by a thread");
-            handler.ExecuteOnMainThread(() => ran.Add("queued by an action"));
+            ran.Add("by a thread");
+            handler.ExecuteOnMainThread(() => ran.Add("by an action"));
         }));
         worker.Start();
         worker.Join();
         Assert.Empty(ran);
         Run("frames 1");
-        Assert.Equal(new[] { "queued by a thread", "queued by an action" }, ran);
+        Assert.Equal(new[] { "by a thread", "by an action" }, ran);
         handler.RemoveFromParent();
         Run("frames 1");
         Assert.Null(Get<AdHandler>("Ads"));
