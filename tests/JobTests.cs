@@ -77,6 +77,10 @@ public class JobTests
         Assert.Equal(new[] { false, true, false }, Shown);
         Assert.True(Menu.xray_icon.activeSelf);
         Assert.InRange(Menu.Range_img.fillAmount, 0.11f, range - 0.2f);
+        Run("frames 60");
+        var sniper = Menu._Player[1];
+        Assert.Equal(new[] { sniper.Accuracy, sniper.Range, sniper.ReloadTime, sniper.FireRate },
+            new[] { Menu.Accuracy_img, Menu.Range_img, Menu.ReloadTime_img, Menu.FireRate_img }.Select(i => i.fillAmount), (a, b) => Math.Abs(a - b) < 0.05f);
     }
 
     [Fact]
@@ -285,9 +289,9 @@ public class JobTests
     public void ArrowKeysMoveThePlayerAlongWorldAxesAndCombine()
     {
         Open("MainScene");
-        Run("hold UpArrow", "hold RightArrow", "frames 60", "release UpArrow", "frames 60");
+        Run("hold UpArrow", "hold RightArrow", "frames 60", "release UpArrow", "release RightArrow", "hold LeftArrow", "hold DownArrow", "frames 30");
         var position = Get<Transform>("Player").position;
-        Assert.Equal((6, 0, 3), (Math.Round(position.x, 3), position.y, Math.Round(position.z, 3)));
+        Assert.Equal((1.5, 0, 1.5), (Math.Round(position.x, 3), position.y, Math.Round(position.z, 3)));
     }
 
     [Fact]
