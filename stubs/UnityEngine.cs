@@ -278,6 +278,8 @@ public static class Engine
 
     public static GameObject Find(string name) => objects.FirstOrDefault(g => g.name == name);
 
+    internal static IEnumerable<T> Live<T>() => objects.Where(g => g.activeSelf).SelectMany(g => g.GetComponents<T>());
+
     static bool Alive(Behaviour b) => b && b.enabled && b.gameObject.activeSelf;
 
     /// <summary>One frame of 1/60 s: Start, Update, coroutines, timers, then a pending scene load.</summary>
@@ -285,7 +287,7 @@ public static class Engine
     {
         Time.deltaTime = Time.timeScale / 60;
         Time.time += Time.deltaTime;
-        var live = objects.Where(g => g.activeSelf).SelectMany(g => g.GetComponents<Behaviour>()).ToList();
+        var live = Live<Behaviour>().ToList();
         foreach (var b in live.OfType<MonoBehaviour>().Where(b => !b.started && Alive(b)))
         {
             b.started = true;

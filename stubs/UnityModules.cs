@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.AI;
 
 namespace UnityEngine
 {
@@ -81,7 +80,7 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default;
-            foreach (var c in Engine.objects.Where(g => g.activeSelf).SelectMany(g => g.GetComponents<Collider>()))
+            foreach (var c in Engine.Live<Collider>())
             {
                 var b = c.bounds;
                 if (b.Contains(origin)) continue;
