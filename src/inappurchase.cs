@@ -177,8 +177,8 @@ public class inappurchase : MonoBehaviour
     }
     
     /// <summary>
-    /// The scene is loaded but held from activating, and nothing here ever sets
-    /// allowSceneActivation back to true.
+    /// The scene is loaded but held from activating until Play sets allowSceneActivation back to
+    /// true; a held load holds back every later one, so MainMenu lets it through first too.
     /// </summary>
     private IEnumerator LoadNextScene()
     {
@@ -190,12 +190,13 @@ public class inappurchase : MonoBehaviour
 
     public void Play()
     {
-        SceneManager.LoadScene("MainScene");
+        asyncOperation.allowSceneActivation = true;
         PlayerPrefs.SetInt("playerIndex", playerIndex);
     }
 
     public void MainMenu()
     {
+        asyncOperation.allowSceneActivation = true;
         SceneManager.LoadScene("LevelSelection");
     }
 

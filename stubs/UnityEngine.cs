@@ -301,8 +301,9 @@ public static class Engine
             timers.Remove(t);
             if (t.owner) t.action();
         }
-        var load = loads.Find(l => l.allowSceneActivation);
-        if (load == null) return;
+        // Loads are taken in order: one held by allowSceneActivation holds back those after it.
+        var load = loads.FirstOrDefault();
+        if (load == null || !load.allowSceneActivation) return;
         loads.Remove(load);
         Load(load.scene);
     }

@@ -112,7 +112,8 @@ public class JobTests
         Open("Menu");
         Run("frames 1", "click Bck", "click Play", "frames 1");
         Assert.Equal(("MainScene", 2), (Scene, PlayerPrefs.GetInt("playerIndex")));
-        Run("load Menu", "frames 1", "click MainMenu", "frames 1");
+        // The menu's held MainScene load goes first, then LevelSelection.
+        Run("load Menu", "frames 2", "click MainMenu", "frames 2");
         Assert.Equal("LevelSelection", Scene);
     }
 
