@@ -26,7 +26,7 @@ namespace AudienceNetwork
             // lock, so it can enqueue more, and that runs this same frame.
             while (AdHandler.executeOnMainThreadQueue.Count > 0)
             {
-                System.Action action = (System.Action)null;
+                System.Action action = null;
                 lock (AdHandler.executeOnMainThreadQueue)
                 {
                     try
