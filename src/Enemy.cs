@@ -86,7 +86,7 @@ public class Enemy : MonoBehaviour {
                 // The integer overload excludes the maximum, so the wait is 5 or 6 seconds.
                 timethink = Random.Range(5, 7);
                 NavMeshHit hit;
-                if(NavMesh.SamplePosition(newPos, out hit, 1.0f, ~0))
+                if(NavMesh.SamplePosition(newPos, out hit, 1.0f, NavMesh.AllAreas))
                 {
                     animator.SetFloat("isWalking", 0.6f);
                     nvAgent.speed = 1;
@@ -141,7 +141,7 @@ public class Enemy : MonoBehaviour {
                 // than wandering.
                 timethink2 = Random.Range(10, 15);
                 NavMeshHit hit;
-                if (NavMesh.SamplePosition(newPos, out hit, 1.0f, ~0))
+                if (NavMesh.SamplePosition(newPos, out hit, 1.0f, NavMesh.AllAreas))
                 {
                     animator.SetFloat("isWalking", 0.2f);
                     nvAgent.speed = 0.3f;

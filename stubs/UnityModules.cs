@@ -113,6 +113,7 @@ namespace UnityEngine.AI
 
     public static class NavMesh
     {
+        public const int AllAreas = -1;
         /// <summary>The loaded scene's walkable areas, as the baked navmesh would hold them.</summary>
         public static readonly List<Bounds> areas = new List<Bounds>();
 
