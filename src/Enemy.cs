@@ -82,15 +82,14 @@ public class Enemy : MonoBehaviour {
                 // This picks a point up to 30 units away on x and z at height 0. It is kept only
                 // if navmesh lies within 1 unit of it.
                 targetPosition = new Vector3(Random.Range(Myself.transform.position.x - 30, Myself.transform.position.x + 30), 0, Random.Range(Myself.transform.position.z - 30, Myself.transform.position.z + 30));
-                Vector3 newPos = targetPosition;
                 // The integer overload excludes the maximum, so the wait is 5 or 6 seconds.
                 timethink = Random.Range(5, 7);
                 NavMeshHit hit;
-                if(NavMesh.SamplePosition(newPos, out hit, 1.0f, NavMesh.AllAreas))
+                if(NavMesh.SamplePosition(targetPosition, out hit, 1.0f, NavMesh.AllAreas))
                 {
                     animator.SetFloat("isWalking", 0.6f);
                     nvAgent.speed = 1;
-                    nvAgent.SetDestination(newPos);
+                    nvAgent.SetDestination(targetPosition);
                 }
                 else
                 {
@@ -136,16 +135,15 @@ public class Enemy : MonoBehaviour {
             if (timethink2 <= 0)
             {
                 targetPosition = new Vector3(Random.Range(Myself.transform.position.x - 10, Myself.transform.position.x + 10), 0, Random.Range(Myself.transform.position.z - 10, Myself.transform.position.z + 10));
-                Vector3 newPos = targetPosition;
                 // The stroll re-targets every 10 to 14 seconds within 10 units, at a slower speed
                 // than wandering.
                 timethink2 = Random.Range(10, 15);
                 NavMeshHit hit;
-                if (NavMesh.SamplePosition(newPos, out hit, 1.0f, NavMesh.AllAreas))
+                if (NavMesh.SamplePosition(targetPosition, out hit, 1.0f, NavMesh.AllAreas))
                 {
                     animator.SetFloat("isWalking", 0.2f);
                     nvAgent.speed = 0.3f;
-                    nvAgent.SetDestination(newPos);
+                    nvAgent.SetDestination(targetPosition);
                 }
                 else
                 {
