@@ -15,7 +15,7 @@ public class Loading : MonoBehaviour
     {
         // Loads the scene after the current one in build order, so this scene's position in the
         // build list matters.
-        AsyncOperation operation = SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().buildIndex + 1);
+        SceneManager.LoadSceneAsync(SceneManager.GetActiveScene().buildIndex + 1);
         yield return null;
     }
 }
