@@ -12,7 +12,7 @@ using Xunit;
 // The scene, prefs and clock are static, as in the Unity player: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+public class GameTests
 {
     // Runs example/'s commands and returns what the game wrote meanwhile.
     static string Run(params string[] commands)
